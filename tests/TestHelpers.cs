@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Win32;
+using UnifiedTools;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,6 +15,32 @@ namespace Tests
     /// </summary>
     static class TestHelpers
     {
+        /// <summary>
+        /// Mono keeps HKEY_LOCAL_MACHINE where MONO_REGISTRY_PATH points; the tests use their own.
+        /// </summary>
+        static TestHelpers()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "standin-tests", "registry"));
+        }
+
+        public static void SetInstallationEntry(InstallationManager.InstallationEnum installation, string name, string value)
+        {
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(InstallationManager.RegistryRoot + @"\" + installation))
+            {
+                if (value == null) k.DeleteValue(name, false);
+                else k.SetValue(name, value);
+            }
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         public static string NewStandinDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "standin-tests", Guid.NewGuid().ToString("N"));
