@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -41,12 +42,40 @@ namespace Tests
             return port;
         }
 
+        /// <summary>
+        /// A new stand-in folder for this test; the user's data (settings, log) goes below it too.
+        /// </summary>
         public static string NewStandinDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "standin-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("STANDIN_DIR", dir);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(dir, "data"));
             return dir;
+        }
+
+        public static readonly string RepoRoot = FindRepoRoot();
+
+        private static string FindRepoRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "FrontEnd.slnx")))
+                dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// Runs a program to its end (at most the timeout) and gives its exit code and output.
+        /// </summary>
+        public static Tuple<int, string> RunProcess(string file, string arguments, int timeoutMs = 60000)
+        {
+            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                var output = p.StandardOutput.ReadToEndAsync();
+                Assert.True(p.WaitForExit(timeoutMs), file + " " + arguments + " did not end");
+                return Tuple.Create(p.ExitCode, output.Result);
+            }
         }
 
         public static string CaptureOut(Action action)

@@ -24,14 +24,9 @@ namespace HardwareHelperLib
 
     public class HH_Lib
     {
-        static string StateDir
-        {
-            get { return Environment.GetEnvironmentVariable("STANDIN_DIR") ?? Path.Combine(Path.GetTempPath(), "standins"); }
-        }
-
         static string DeviceFile
         {
-            get { return Path.Combine(StateDir, "devices.tsv"); }
+            get { return StandinState.PathOf("devices.tsv"); }
         }
 
         public List<DeviceInfo> GetDevices()
@@ -65,7 +60,7 @@ namespace HardwareHelperLib
             {
                 device.Enabled = enable;
                 found = true;
-                File.AppendAllText(Path.Combine(StateDir, "devices.log"),
+                File.AppendAllText(StandinState.PathOf("devices.log"),
                     (enable ? "enabled\t" : "disabled\t") + device.HardwareName + Environment.NewLine);
             }
             File.WriteAllLines(DeviceFile, devices.Select(d => string.Join("\t", d.HardwareName, d.Description,

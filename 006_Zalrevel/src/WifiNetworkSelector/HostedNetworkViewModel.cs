@@ -31,7 +31,7 @@ namespace WifiNetworkSelector
         private System.Timers.Timer _updateTimer;
 
         private static ConnectifyHotspotAPI.ConnectifyHotspot _manager = null;
-        private static WlanManager _winAPI = null;
+        private static VirtualRouter.Wlan.WlanManager _winAPI = null;
         private bool _showShareInternet = false;
 
         public static  object IsPerformingDriverDowngradeLock = new object();

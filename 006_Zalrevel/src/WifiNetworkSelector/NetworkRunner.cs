@@ -1,5 +1,6 @@
 using Zalrevel.Startup;
 using Zalrevel.Wlan;
+using Zalrevel.Wlan.Internal;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;

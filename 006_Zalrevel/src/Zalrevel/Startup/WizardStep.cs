@@ -9,7 +9,7 @@ namespace Zalrevel.Startup
     /// Base for one wizard page. Subclasses implement Start, and navigation leaves the step only
     /// through the Back, Next and Retry events raised to subscribers.
     /// </summary>
-    public abstract class WizardStep : NotifyPropertyChangedBase
+    public abstract class WizardStep : WifiNetworkSelector.PropertyChangedBase
     {
         public bool HasHeader
         {
@@ -23,13 +23,13 @@ namespace Zalrevel.Startup
             }
         }
 
-        private NotifyPropertyChangedBase header;
+        private WifiNetworkSelector.PropertyChangedBase header;
 
         /// <summary>
         /// Property setters return early when the value is unchanged, so repeated assignments raise
         /// no notifications. Header compares by reference.
         /// </summary>
-        public NotifyPropertyChangedBase Header
+        public WifiNetworkSelector.PropertyChangedBase Header
         {
             get { return this.header; }
             set

@@ -12,7 +12,7 @@ namespace Zalrevel.Startup
     /// <summary>
     /// Item in the list showing a wireless network found when scanning
     /// </summary>
-    class WlanSelectItem : NotifyPropertyChangedBase
+    class WlanSelectItem : WifiNetworkSelector.PropertyChangedBase
     {
         /// <summary>
         /// Both fields are null for WlanHostedNetworkSelectItem, so any member that subclass
