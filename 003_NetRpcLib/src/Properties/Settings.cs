@@ -15,5 +15,16 @@ namespace NetRpcLib.Properties
         public Settings() 
         {
         }
+
+        /// <summary>
+        /// The server's restore log (PlaybackManagerRef); a relative name is taken in the user's
+        /// local application data, folder NetRpcLib.
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("SaveRestore.log")]
+        public string RestoreLogFile
+        {
+            get { return (string)this["RestoreLogFile"]; }
+        }
     }
 }

@@ -130,6 +130,7 @@ namespace NetRpcLib.Wcf.Server
             // and once to hand back to the pipeline. A message body can be read only once, so
             // every use needs its own CreateMessage call.
             XmlDictionaryReader reader = buffer.CreateMessage().GetReaderAtBodyContents();
+            reader.MoveToContent();
             // The key is the wrapper element of the body, which holds the local name and
             // namespace. It must match how ApplyDispatchBehavior built the dictionary keys from
             // Messages[0].Body, or no operation will ever be logged.
