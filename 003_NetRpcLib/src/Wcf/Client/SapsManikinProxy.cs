@@ -223,43 +223,44 @@ namespace NetRpcLib.Wcf.Client
         }
 
         /// <summary>
-        /// One call on a channel of its own.
+        /// One call on a channel of its own. A channel that failed is left alone: aborting it
+        /// would end the factory under Mono.
         /// </summary>
         private T Call<T>(Func<ISapsManikinService, T> aCall)
         {
             for (int attempt = 1; ; attempt++)
             {
                 ISapsManikinService service = mFactory.CreateChannel();
-                var channel = (ICommunicationObject)service;
                 try
                 {
                     T result = aCall(service);
-                    channel.Close();
                     Answered();
                     return result;
                 }
                 catch (FaultException<InvalidStateRetryException>) when (attempt < nrConnectionAttempts)
                 {
-                    channel.Abort();
                     Thread.Sleep(RetryDelayMs);
                 }
                 catch (FaultException<InvalidStateForgetException>)
                 {
-                    channel.Abort();
                     Answered();
                     return default(T);
                 }
                 catch (FaultException)
                 {
-                    channel.Abort();
                     Answered();
                     throw;
                 }
                 catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
                 {
-                    channel.Abort();
                     mLost = true;
                     throw;
+                }
+                finally
+                {
+                    var channel = (ICommunicationObject)service;
+                    if (channel.State == CommunicationState.Opened)
+                        channel.Close();
                 }
             }
         }
