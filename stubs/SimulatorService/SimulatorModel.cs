@@ -44,12 +44,10 @@ namespace SimulatorService
         private int mHandlerIds;
         private readonly List<ExtendedStateInfo> mStates;
         private readonly Dictionary<string, string> mVariables = new Dictionary<string, string>();
-        private readonly HashSet<string> mVariableSubscriptions = new HashSet<string>();
         private readonly List<KeyValuePair<string, ClientInfo>> mClientInfos = new List<KeyValuePair<string, ClientInfo>>();
         private TimeSpan mServerTimeOffset;
         private readonly Queue<BaseboardPacket> mBaseboard = new Queue<BaseboardPacket>();
         private uint mBaseboardState;
-        private int mBaseboardReadTimeout;
         private string mDebriefingSystem;
 
         private TrendState Trend(int trendID)
@@ -263,15 +261,12 @@ namespace SimulatorService
             return 0;
         }
 
+        /// <summary>
+        /// 0 for a variable of the scenario, -1 for another; the stand-in sends no variable data.
+        /// </summary>
         public int SetUserDefinedVariableSubscription(string name, bool subscribe)
         {
-            if (!mVariables.ContainsKey(name))
-                return -1;
-            if (subscribe)
-                mVariableSubscriptions.Add(name);
-            else
-                mVariableSubscriptions.Remove(name);
-            return 0;
+            return mVariables.ContainsKey(name) ? 0 : -1;
         }
 
         public void registerClientInfo(string aConnectionId, ClientInfo clientInfo)
@@ -381,9 +376,11 @@ namespace SimulatorService
             return mBaseboardState;
         }
 
+        /// <summary>
+        /// The stand-in's board answers at once, so a read never waits.
+        /// </summary>
         public void BaseboardSetReadTimeout(int timeout)
         {
-            mBaseboardReadTimeout = timeout;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace ElteNo.Properties
     /// <summary>
     /// User settings of the startup wizard, kept by the .NET settings system (user.config).
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
     internal sealed class ElteNoSettings : ApplicationSettingsBase
     {
         private static ElteNoSettings defaultInstance = (ElteNoSettings)Synchronized(new ElteNoSettings());

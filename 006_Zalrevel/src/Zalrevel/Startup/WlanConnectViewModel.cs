@@ -31,27 +31,26 @@ namespace Zalrevel.Startup
             this.saveSelection = saveSelection;
         }
 
-        public bool IsConnected { get; private set; }
-
         public override void Start(CancellationToken cancellationToken)
         {
             IsReadyForNext = false;
             Task.Run(() =>
             {
+                bool connected = false;
                 try
                 {
-                    IsConnected = Connect(cancellationToken);
+                    connected = Connect(cancellationToken);
                 }
                 catch (Exception ex)
                 {
                     Log.Error(ex, "Connecting to " + item.Name + " failed");
                 }
-                Log.Info("Connection to {0}: {1}", item.Name, IsConnected ? "connected" : "failed");
+                Log.Info("Connection to {0}: {1}", item.Name, connected ? "connected" : "failed");
                 if (saveSelection)
                 {
                     Settings settings = Settings.Load();
-                    settings.SelectedNetwork = IsConnected ? item.Name : null;
-                    if (IsConnected)
+                    settings.SelectedNetwork = connected ? item.Name : null;
+                    if (connected)
                         settings.SelectedNetworkType = item.Network.NetworkType;
                     settings.Save();
                 }
