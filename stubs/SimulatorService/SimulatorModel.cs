@@ -358,7 +358,7 @@ namespace SimulatorService
 
         public void BaseboardWrite(byte classId, byte msgId, byte[] data)
         {
-            mBaseboard.Enqueue(new BaseboardPacket { classId = classId, msgId = msgId, data = data });
+            BaseboardSimulatePackage(classId, msgId, data);
         }
 
         public void BaseboardSimulatePackage(byte classId, byte msgId, byte[] data)
