@@ -14,9 +14,9 @@ namespace NetRpcLib.Wcf.Client
     /// The client's side of the simulation engine's service (ISapsManikinService) over
     /// BasicHttpBinding. There is no duplex transport: CanCallback is false, and data and the
     /// server's notifications arrive when the client polls (GetCompressedParameterListUpdates).
-    /// A call that fails to reach the server throws and marks the server lost; the next call it
-    /// answers fires the reconnect callback. A busy server (InvalidStateRetryException) is
-    /// asked again, up to nrConnectionAttempts times; a call it refuses
+    /// A call that fails to reach the server throws and marks the server lost: IsConnected is
+    /// false until the next call it answers, which fires the reconnect callback. A busy server
+    /// (InvalidStateRetryException) is asked again, up to nrConnectionAttempts times; a call it refuses
     /// (InvalidStateForgetException) is dropped and gives the default value.
     /// </summary>
     public class SapsManikinProxy
@@ -50,7 +50,13 @@ namespace NetRpcLib.Wcf.Client
             get { return false; }
         }
 
-        public bool IsConnected { get; private set; }
+        private bool mConnected;
+
+        public bool IsConnected
+        {
+            get { return mConnected && !mLost; }
+            private set { mConnected = value; }
+        }
 
         /// <summary>
         /// The binding of the service, for the client and the service alike.
