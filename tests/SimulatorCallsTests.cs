@@ -266,6 +266,8 @@ namespace Tests
         public void WithTheServerGoneEachCallGivesItsFallbackAndReportsTheException()
         {
             Host.Close();
+            Client.processBufferedData(null, EventArgs.Empty);
+            Assert.False(Client.IsConnected());
             Assert.Equal(1, Client.startScenario("Cardiac", "user1", "profile", "master"));
             Assert.Null(Client.getDrugAdminInfo());
             Assert.Null(Client.getEventsViewAsXML());
@@ -276,8 +278,6 @@ namespace Tests
             Assert.Equal(0u, Client.BaseboardGetState());
             Assert.False(Client.SetDebriefingSystem("127.0.0.2", false));
             Client.registerSessionBookmark();
-            Client.processBufferedData(null, EventArgs.Empty);
-            Assert.False(Client.IsConnected());
             // Ten calls, and the first report's own attempt to hand its exception to the server.
             Assert.Equal(11, ClientLog().Split('\n').Count(l => l.Contains("EXCEPTION System.ServiceModel.EndpointNotFoundException")));
         }

@@ -14,8 +14,8 @@ namespace NetRpcLib.Wcf.Client
     /// The client's side of the simulation engine's service (ISapsManikinService) over
     /// BasicHttpBinding. There is no duplex transport: CanCallback is false, and data and the
     /// server's notifications arrive when the client polls (GetCompressedParameterListUpdates).
-    /// A call that fails to reach the server throws and marks the server lost: IsConnected is
-    /// false until the next call it answers, which fires the reconnect callback. A busy server
+    /// A call that fails to reach the server marks the server lost and throws (a poll gives null
+    /// instead): IsConnected is false until the next call it answers, which fires the reconnect callback. A busy server
     /// (InvalidStateRetryException) is asked again, up to nrConnectionAttempts times; a call it refuses
     /// (InvalidStateForgetException) is dropped and gives the default value.
     /// </summary>
@@ -162,11 +162,19 @@ namespace NetRpcLib.Wcf.Client
 
         /// <summary>
         /// Polls the server: hands its notifications to the callbacks set, and gives the data
-        /// packets of this client's jobs.
+        /// packets of this client's jobs; null when the server can't be reached.
         /// </summary>
         public CompressedDataPacket[] GetCompressedParameterListUpdates()
         {
-            ClientUpdates updates = Call(s => s.GetClientUpdates(mClientId));
+            ClientUpdates updates;
+            try
+            {
+                updates = Call(s => s.GetClientUpdates(mClientId));
+            }
+            catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+            {
+                return null;
+            }
             foreach (WindowPropertiesChange change in updates.mWindowProperties ?? new WindowPropertiesChange[0])
                 if (mModifyWindowProperties != null)
                     mModifyWindowProperties(change.mWindowId, change.mVisible, change.mFloating, change.mActive, change.mEnabled, change.mSelected);
