@@ -15,9 +15,10 @@ namespace NetRpcLib.Wcf.Client
     /// BasicHttpBinding. There is no duplex transport: CanCallback is false, and data and the
     /// server's notifications arrive when the client polls (GetCompressedParameterListUpdates).
     /// A call that fails to reach the server marks the server lost and throws (a poll gives null
-    /// instead): IsConnected is false until the next call it answers, which fires the reconnect callback. A busy server
-    /// (InvalidStateRetryException) is asked again, up to nrConnectionAttempts times; a call it refuses
-    /// (InvalidStateForgetException) is dropped and gives the default value.
+    /// instead): IsConnected is false until the next call it answers, which fires the reconnect
+    /// callback. A busy server (InvalidStateRetryException) is asked again, up to
+    /// nrConnectionAttempts times; a call it refuses (InvalidStateForgetException) is dropped and
+    /// gives the default value.
     /// </summary>
     public class SapsManikinProxy
     {
