@@ -113,13 +113,15 @@ namespace Tests
 
             Assert.False(Client.IsComponentLoaded("Monitor"));
             Assert.Equal(-3, Client.addSubscription("Monitor", "Other", null));
-            Assert.Equal(1, Client.addSubscription("Monitor", "Other", null));
+            Assert.Equal(-3, Client.addSubscription("Monitor", "Other", null));
             Assert.Equal(-1, Client.addSubscription("server", null, null));
             Assert.Equal(-2, Client.setParameterValue("Monitor", "Pulse", 0, "60"));
             Assert.Equal(-2, Client.setParameterValueSynchronous("Monitor", "Pulse", 0, "60"));
             Assert.Null(Client.getParameterValue("Monitor", "Pulse", 0));
             Assert.Null(Client.addLocalParameterToSubscription("Monitor", "Screen", "Pulse", 0, null));
             Assert.Null(Client.addLocalParameterToSubscription("client", "NoSuchList", "Pulse", 0, null));
+            Client.AddComponent("Monitor", component);
+            Assert.Equal(7, Client.addSubscription("Monitor", "Other", null));
         }
 
         [Fact]

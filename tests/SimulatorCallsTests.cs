@@ -196,6 +196,10 @@ namespace Tests
             Client.ModifyWindowLayout("station-2", "other.xml");
             Poll();
             Assert.Equal(new[] { "Monitor:SetClearNoChangeSetClear", "layout.xml" }, window);
+            Client.SetModifyWindowLayoutCallback(layout => { throw new FileNotFoundException("No layout " + layout); });
+            Client.ModifyWindowLayout("station-1", "missing.xml");
+            Poll();
+            Assert.Contains("No layout missing.xml", ClientLog());
             Client.removeClient("station-1");
             Assert.Empty(Client.getRegisteredClientInfos());
 

@@ -393,15 +393,16 @@ namespace NetClientLib
 
         /// <summary>
         /// Returns -1 for a null list name, 1 if the job already exists, -3 for an unknown
-        /// component host, and -4 if anything throws. Otherwise it returns the result of the target
-        /// that took the subscription.
+        /// component host, and -4 if anything throws; the job is not kept then. Otherwise it
+        /// returns the result of the target that took the subscription.
         /// </summary>
         public virtual int addSubscription(String aHostName, string aParameterListName, DataPacketDelegate aDataPacketDelegate)
         {
+            string jobName = null;
             try
             {
                 IGenericUserControl genericUserControl = null;
-                string jobName = makeJobName(aParameterListName, mDataEncodingFormatter);
+                jobName = makeJobName(aParameterListName, mDataEncodingFormatter);
                 if (null == jobName || 0 >= jobName.Length)
                 {
                     return -1;
@@ -410,9 +411,9 @@ namespace NetClientLib
                 {
                     return 1;
                 }
-                // The job name is recorded before routing, so client, component and failed server
-                // subscriptions are listed too, and a repeat call returns 1 for them. stopClient
-                // later walks this whole list.
+                // The job name is recorded before routing, so client and component subscriptions
+                // are listed too, and a repeat call returns 1 for them. stopClient later walks this
+                // whole list.
                 mJobNameList.Add(jobName);
 
                 // Host names are compared case-insensitively. "client" and registered components
@@ -435,12 +436,14 @@ namespace NetClientLib
                 genericUserControl = null;
                 if (!mComponentsList.TryGetValue(aHostName, out genericUserControl))
                 {
+                    mJobNameList.Remove(jobName);
                     return -3;
                 }
                 return genericUserControl.AddSubscription(aParameterListName);
             }
             catch (Exception ex)
             {
+                mJobNameList.Remove(jobName);
                 ClientWarningManager.get().reportException(ex);
             }
             return -4;
@@ -1867,31 +1870,38 @@ namespace NetClientLib
         public void processBufferedData(object sender, EventArgs eventData)
         {
             SapsManikinProxy sapsManikinProxy = mSapsManikinProxy;
-            if (null != sapsManikinProxy && !sapsManikinProxy.CanCallback && mSapsManikinProxy.IsConnected)
+            try
             {
-                CompressedDataPacket[] compressedDataPackets = mSapsManikinProxy.GetCompressedParameterListUpdates();
-                if (null != compressedDataPackets)
+                if (null != sapsManikinProxy && !sapsManikinProxy.CanCallback && mSapsManikinProxy.IsConnected)
                 {
-                    foreach (CompressedDataPacket cmpdp in compressedDataPackets)
+                    CompressedDataPacket[] compressedDataPackets = mSapsManikinProxy.GetCompressedParameterListUpdates();
+                    if (null != compressedDataPackets)
                     {
-                        DataPacket dataPacket = cmpdp.GetDataPacket(true);
-
-                        string jobName = dataPacket.mJobData.mName;
-                        try
+                        foreach (CompressedDataPacket cmpdp in compressedDataPackets)
                         {
-                            DataTransmitJob dataTransmitJob = mClientFacade.GetJob(jobName);
-                            if (null != dataTransmitJob)
+                            DataPacket dataPacket = cmpdp.GetDataPacket(true);
+
+                            string jobName = dataPacket.mJobData.mName;
+                            try
                             {
-                                dataTransmitJob.Receive(dataPacket);
+                                DataTransmitJob dataTransmitJob = mClientFacade.GetJob(jobName);
+                                if (null != dataTransmitJob)
+                                {
+                                    dataTransmitJob.Receive(dataPacket);
+                                }
                             }
-                        }
-                        catch (Exception ex)
-                        {
-                            ClientWarningManager.get().reportException(ex);
-                        }
+                            catch (Exception ex)
+                            {
+                                ClientWarningManager.get().reportException(ex);
+                            }
 
-                	}
+                    	}
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                ClientWarningManager.get().reportException(ex);
             }
 
             processBufferedData();
