@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using NetClientLib;
 using NetCommonLib;
 using NetDataLib;
@@ -135,6 +136,14 @@ namespace Tests
             Assert.Contains(log, l => l.Contains("\tSetParameterValue\t") && l.Contains("<aParameterValue>72</aParameterValue>"));
             Assert.Contains(log, l => l.Contains("\tstartScenario\t") && l.Contains("<aScenarioName>Cardiac</aScenarioName>"));
             Assert.DoesNotContain(log, l => l.Contains("restartDebrief"));
+
+            // A write that fails doesn't keep the log's lock from the next writer.
+            File.Move(PlaybackManagerRef.LogFilePath, PlaybackManagerRef.LogFilePath + ".old");
+            Directory.CreateDirectory(PlaybackManagerRef.LogFilePath);
+            Client.setParameterValue("server", "HR", 0, "73");
+            var writer = new Thread(() => { PlaybackManagerRef.sGet().doLock(); PlaybackManagerRef.sGet().doUnlock(); }) { IsBackground = true };
+            writer.Start();
+            Assert.True(writer.Join(5000));
         }
 
         [Fact]

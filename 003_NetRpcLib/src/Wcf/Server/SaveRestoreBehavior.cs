@@ -198,11 +198,15 @@ namespace NetRpcLib.Wcf.Server
             
             // Write to file
             SaveRestore.PlaybackManagerRef pmRef = SaveRestore.PlaybackManagerRef.sGet();
-            // storeEvent is called between doLock and doUnlock. If storeEvent throws, doUnlock is
-            // not reached.
             pmRef.doLock();
-            pmRef.storeEvent(NetRpcLib.Wcf.Server.SaveRestore.PlaybackManagerRef.PlaybackSource.CONTROLSERVER, aOperationName, output);
-            pmRef.doUnlock();
+            try
+            {
+                pmRef.storeEvent(NetRpcLib.Wcf.Server.SaveRestore.PlaybackManagerRef.PlaybackSource.CONTROLSERVER, aOperationName, output);
+            }
+            finally
+            {
+                pmRef.doUnlock();
+            }
         }
     }
 }
