@@ -66,6 +66,7 @@ namespace Tests
             WriteFile("connectify.txt", "service=Stopped\nstatus=Running\nssid=Ward 4\n");
             Assert.Equal(System.Tuple.Create(0, "0\n"), Run("/ishostactive"));
             Assert.Equal(1, Run("/getactivestatus").Item1);
+            Assert.EndsWith("Stopping host\nDone\n", Run("/stophost").Item2);
         }
 
         [Fact]

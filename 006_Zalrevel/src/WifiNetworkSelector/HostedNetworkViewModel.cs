@@ -59,10 +59,10 @@ namespace WifiNetworkSelector
         /// </summary>
         public static ConnectifyHotspot GetWlanManager()
         {
+            ServiceController controller = null;
             try
             {
-                
-                var controller = new ServiceController("Connectify");
+                controller = new ServiceController("Connectify");
                 if (controller != null)
                 {
                     switch (controller.Status)
@@ -89,6 +89,13 @@ namespace WifiNetworkSelector
             catch
             {
                 return null;
+            }
+            finally
+            {
+                if (controller != null)
+                {
+                    controller.Close();
+                }
             }
 
             if (_manager == null)
@@ -160,6 +167,7 @@ namespace WifiNetworkSelector
                 // short line; a larger output could fill the pipe and block the wait.
                 process.WaitForExit();
                 var str = process.StandardOutput.ReadToEnd();
+                process.Close();
                 if (!str.Contains("True"))
                 {
                     _Force2GHzChecked = false;
@@ -296,8 +304,18 @@ namespace WifiNetworkSelector
                 _updateTimer.Enabled = false;
                 _updateTimer.Interval = 500;
 
-                // Show status
-                var connectStatus = GetWlanManager().status();
+                // Show status; until the Connectify service runs, there is none, and nothing can
+                // start or stop.
+                var manager = GetWlanManager();
+                if (manager == null)
+                {
+                    StatusText = Properties.Resources.HostedNetworkStatus_Unavailable;
+                    CanStart = false;
+                    CanStop = false;
+                    _updateTimer.Enabled = true;
+                    return;
+                }
+                var connectStatus = manager.status();
                 string warning = "";
                 switch (connectStatus)
                 {
@@ -330,7 +348,7 @@ namespace WifiNetworkSelector
                         CanStop = false;
                         break;
                     case ConnectifyStatus.ConnectifyStatus_ShuttingDown:
-                        StatusText = Properties.Resources.HostedNetworkStatus_Starting;
+                        StatusText = Properties.Resources.HostedNetworkStatus_Stopping;
                         CanStart = false;
                         CanStop = false;
                         break;
@@ -347,8 +365,8 @@ namespace WifiNetworkSelector
                 if (sender == null)
                 {
                     // Try to find
-                    var password = GetWlanManager().settings().Password;
-                    var name = GetWlanManager().settings().Ssid;
+                    var password = manager.settings().Password;
+                    var name = manager.settings().Ssid;
 
                     NetworkName = name;
                     // An empty SSID or "Connectify-me" is replaced with a name built from the host
@@ -418,7 +436,12 @@ namespace WifiNetworkSelector
                     Thread.Sleep(5000);
                     Dispatcher.CurrentDispatcher.Invoke(() =>
                     {
-                        _updateTimer.Enabled = true;
+                        // None once the step has stopped.
+                        var timer = _updateTimer;
+                        if (timer != null)
+                        {
+                            timer.Enabled = true;
+                        }
                     });
                 });
                 
@@ -446,7 +469,11 @@ namespace WifiNetworkSelector
                 Thread.Sleep(5000);
                 Dispatcher.CurrentDispatcher.Invoke(() =>
                 {
-                    _updateTimer.Enabled = true;
+                    var timer = _updateTimer;
+                    if (timer != null)
+                    {
+                        timer.Enabled = true;
+                    }
                 });
             });
 
@@ -526,6 +553,7 @@ namespace WifiNetworkSelector
                     }
                 }
 
+                process.Close();
                 if (!result.Equals("Yes", StringComparison.OrdinalIgnoreCase))
                 {
                     SupportsAdHoc = false;
@@ -536,7 +564,7 @@ namespace WifiNetworkSelector
                     Log.Info("Found ad hoc (netsh)");
                 }
             }catch(Exception e) {
-                
+                Log.Error(e, "Checking hosted network support with netsh");
             }
             // Check if support using Windows API
 
@@ -556,7 +584,7 @@ namespace WifiNetworkSelector
             }
             catch (Exception ex)
             {
-                
+                Log.Error(ex, "Checking hosted network support with the WLAN API");
             }
 
 
@@ -584,19 +612,31 @@ namespace WifiNetworkSelector
                                 EnableWow64FSRedirection(false); 
                                 Log.Info("Perform downgrade");
                                 // The runas verb asks for elevation; if the user declines, Start
-                                // throws and the redirection and downgrade flag are not reset.
-                                Process x = Process.Start(new ProcessStartInfo
+                                // throws, and the redirection and downgrade flag are reset all the
+                                // same.
+                                try
                                 {
-                                    CreateNoWindow = true,
-                                    FileName = "PowerShell",
-                                    Arguments = "-ExecutionPolicy ByPass -File \"" + Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "DriverPatch", "Replace-WifiDriver.ps1") + "\"",
-                                    Verb = "runas"
-                                });
-                                // Waits at most 45 seconds; the code continues even if the script
-                                // is still running.
-                                x.WaitForExit(45000);
-                                EnableWow64FSRedirection(true);
-                                IsPerformingDriverDowngrade = false;
+                                    Process x = Process.Start(new ProcessStartInfo
+                                    {
+                                        CreateNoWindow = true,
+                                        FileName = "PowerShell",
+                                        Arguments = "-ExecutionPolicy ByPass -File \"" + Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "DriverPatch", "Replace-WifiDriver.ps1") + "\"",
+                                        Verb = "runas"
+                                    });
+                                    // Waits at most 45 seconds; the code continues even if the
+                                    // script is still running.
+                                    x.WaitForExit(45000);
+                                    x.Close();
+                                }
+                                catch (System.ComponentModel.Win32Exception wex)
+                                {
+                                    Log.Error(wex, "Driver replacement. Did the user cancel the UAC prompt?");
+                                }
+                                finally
+                                {
+                                    EnableWow64FSRedirection(true);
+                                    IsPerformingDriverDowngrade = false;
+                                }
 
                                 Log.Info("Downgrade done");
 
@@ -630,6 +670,7 @@ namespace WifiNetworkSelector
 
                                         }
                                     }
+                                    process.Close();
                                 }
                                 catch
                                 {

@@ -36,6 +36,7 @@ namespace WifiNetworkSelector
             Processes.StartInfo = ProcessesStartInformation;
             Processes.Start();
             Processes.WaitForExit();
+            Processes.Close();
         }
 
         /// <summary>
@@ -66,6 +67,7 @@ namespace WifiNetworkSelector
                 Processes.StartInfo = ProcessesStartInformation;
                 Processes.Start();
                 Processes.WaitForExit();
+                Processes.Close();
             }
         }
 
@@ -87,9 +89,9 @@ namespace WifiNetworkSelector
                 int result = GetBestInterfaceEx(CopyArray(new IPEndPoint(Dns.GetHostEntry("www.vendor.example").AddressList.FirstOrDefault(), 0).Serialize()), out ifIndex);
                 if (result != 0)
                     throw new Win32Exception();
-                // The index may match either the IPv4 or the IPv6 properties; First throws when
-                // nothing matches, which the catch turns into null.
-                return NetworkInterface.GetAllNetworkInterfaces().Where(ni => ni.GetIPProperties().GetIPv4Properties().Index == ifIndex || ni.GetIPProperties().GetIPv6Properties().Index == ifIndex).First().Id.ToUpper();
+                // The index may match either the IPv4 or the IPv6 properties of an adapter that has
+                // them; First throws when nothing matches, which the catch turns into null.
+                return NetworkInterface.GetAllNetworkInterfaces().Where(ni => ni.Supports(NetworkInterfaceComponent.IPv4) && ni.GetIPProperties().GetIPv4Properties().Index == ifIndex || ni.Supports(NetworkInterfaceComponent.IPv6) && ni.GetIPProperties().GetIPv6Properties().Index == ifIndex).First().Id.ToUpper();
             }
             catch
             {
@@ -109,7 +111,7 @@ namespace WifiNetworkSelector
                 int result = GetBestInterfaceEx(CopyArray(new IPEndPoint(Dns.GetHostEntry("www.vendor.example").AddressList.FirstOrDefault(), 0).Serialize()), out ifIndex);
                 if (result != 0)
                     throw new Win32Exception();
-                return NetworkInterface.GetAllNetworkInterfaces().Where(ni => ni.GetIPProperties().GetIPv4Properties().Index == ifIndex || ni.GetIPProperties().GetIPv6Properties().Index == ifIndex).First().Name;
+                return NetworkInterface.GetAllNetworkInterfaces().Where(ni => ni.Supports(NetworkInterfaceComponent.IPv4) && ni.GetIPProperties().GetIPv4Properties().Index == ifIndex || ni.Supports(NetworkInterfaceComponent.IPv6) && ni.GetIPProperties().GetIPv6Properties().Index == ifIndex).First().Name;
             }
             catch
             {

@@ -177,7 +177,7 @@ namespace WifiNetworkSelector
 								{
 									ForceHostedNetworkChannels(true);
 								}
-								HostedNetworkViewModel.GetWlanManager().setStartup(ConnectifyHotspotAPI.StartupResume.None);
+								HostedNetworkViewModel.GetWlanManager()?.setStartup(ConnectifyHotspotAPI.StartupResume.None);
 								Log("Done");
 								break;
 							case "/ishostactive":
@@ -596,9 +596,16 @@ namespace WifiNetworkSelector
 					{
 						Log("Check connectify status");
 						ServiceController sc = new ServiceController("Connectify");
-						bool isRunning = (sc.Status == ServiceControllerStatus.Running);
-						bool isStopped = (sc.Status == ServiceControllerStatus.Stopped);
-						sc.Close();
+						bool isRunning, isStopped;
+						try
+						{
+							isRunning = (sc.Status == ServiceControllerStatus.Running);
+							isStopped = (sc.Status == ServiceControllerStatus.Stopped);
+						}
+						finally
+						{
+							sc.Close();
+						}
 						var settings = Settings.Load();
 
 						// This always returns true, so the Connectify handling below always runs.
@@ -642,7 +649,7 @@ namespace WifiNetworkSelector
 					}
 					Log("Connecting to " + networkSSID);
 					var connect = new WlanConnectViewModel(new WlanSelectItem(list, network, null), "", true);
-					var doneEvent = new AutoResetEvent(false);
+					var doneEvent = new ManualResetEvent(false);
 					connect.NextEvent += new Action<WizardStep>((step) =>
 					{
 						// NextEvent can fire more than once. After the first completion, later
@@ -915,7 +922,17 @@ namespace WifiNetworkSelector
 				{
 					inf.Verb = "runas";
 				}
-				Process.Start(inf);
+				try
+				{
+					// The stop ends first, so Launch doesn't take it for a running runner.
+					using (Process stop = Process.Start(inf))
+					{
+						stop.WaitForExit();
+					}
+				}
+				catch
+				{
+				}
 			}
 
 			// After stopping the host, a runner without a host is started unless one is already
