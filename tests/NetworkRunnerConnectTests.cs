@@ -10,7 +10,7 @@ namespace Tests
     public class NetworkRunnerConnectTests : RunnerFixture
     {
         static readonly string SimLink = Network("SimLink-7", "20-20-CF-00-00-01", 2412000, "BssType=\"Independent\"");
-        static readonly string Ward = Network("Ward Net", "EC-F0-0E-11-22-33", 2437000, "Auth=\"RSNA_PSK\" Cipher=\"CCMP\"");
+        static readonly string Ward = Network("Ward Net", "EC-F0-0E-11-22-33", 2437000, "Auth=\"WPA_PSK\" Cipher=\"TKIP\"");
 
         [Fact]
         public void ConnectNetworkConnectsToTheSelection()
@@ -46,6 +46,7 @@ namespace Tests
             Assert.Contains("service=Running", ReadFile("connectify.txt"));
             Assert.Contains("ConnectedSsid=\"Ward Net\"", ReadFile("wlan.xml"));
             Assert.Contains("SimMan3G", ReadFile("wlan.xml"));
+            Assert.Contains("&lt;authentication&gt;WPAPSK&lt;/authentication&gt;", ReadFile("wlan.xml"));
         }
 
         [Fact]

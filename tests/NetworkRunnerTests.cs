@@ -5,6 +5,7 @@ using WifiNetworkSelector;
 using Xunit;
 using Zalrevel.Startup;
 using Zalrevel.Wlan;
+using Zalrevel.Wlan.Internal;
 
 namespace Tests
 {
@@ -82,6 +83,13 @@ namespace Tests
             Assert.Equal(new[] { "sim5", "sim11", "sim10", "sim9", "sim8", "sim7", "sim6", "sim4", "sim3", "sim2" },
                 recent.OrderBy(p => p.Value).Select(p => p.Key));
             Assert.Empty(Tools.GetRecent(Tools.RecentType.SelectedProfiles));
+        }
+
+        [Fact]
+        public void NetworkTypesAreDescribedByTheirResourceElseTheirName()
+        {
+            Assert.Equal("WRN500 router", WlanNetworkType.WRN500.GetDescription());
+            Assert.Equal("LinkBox", WlanNetworkType.LinkBox.GetDescription());
         }
 
         [Fact]

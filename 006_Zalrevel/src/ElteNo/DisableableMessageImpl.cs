@@ -72,7 +72,10 @@ namespace ElteNo
         private static System.Windows.Media.Imaging.BitmapImage FromIcon(Icon icon)
         {
             var ms = new System.IO.MemoryStream();
-            icon.ToBitmap().Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            using (var bitmap = icon.ToBitmap())
+            {
+                bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            }
             // The stream must be rewound after Save, or the image would decode from the end and
             // get no data.
             ms.Position = 0;

@@ -48,6 +48,7 @@ namespace Zalrevel.Startup
                 if (p.WaitForExit(30000))
                 {
                     nResult = p.ExitCode;
+                    p.Close();
                 }
                 else
                 {

@@ -35,10 +35,11 @@ namespace Zalrevel.Startup
             string enumResource = WifiNetworkSelector.Properties.Resources.ResourceManager.GetString(enumResourceName);
             string fieldDescription = string.IsNullOrEmpty(enumResource) ? enumResourceName : enumResource;
             // A missing resource falls back to the enum name, which then falls through to the
-            // attribute. A resource whose text equals the enum name also ends up at the attribute.
+            // attribute, if there is one. A resource whose text equals the enum name also ends up
+            // at the attribute.
             if (fieldDescription == null || fieldDescription == enumResourceName)
                 fieldDescription = value.ToString();
-            if (fieldDescription == null || fieldDescription == value.ToString())
+            if ((fieldDescription == null || fieldDescription == value.ToString()) && attribute != null)
                 fieldDescription = attribute.Description;
             return fieldDescription;
         }

@@ -21,7 +21,7 @@ namespace Zalrevel.Startup
         {
             // Not reentrant for now
             if (wlanReconnection != null)
-                wlanReconnection.StopScanning();
+                wlanReconnection.Dispose();
 
             wlanReconnection = WlanFactory.CreateWlanReconnection();
 
@@ -30,7 +30,7 @@ namespace Zalrevel.Startup
                 return;
 
             List<WlanReconnect> restoreList = Tools.FromXml<List<WlanReconnect>>(reconnectNetworks);
-            if (restoreList.Count == 0 || restoreList == null)
+            if (restoreList == null || restoreList.Count == 0)
                 return;
 
             Log.Info("Check whether to restore wireless connection: {0}", reconnectNetworks);

@@ -98,12 +98,12 @@ namespace Zalrevel.Wlan.Internal
         {
             try
             {
+                if (client == null)
+                    return;
+
                 // The timer is stopped while scans are issued and only restarted if entries
                 // remain, so once the list empties the timer stays stopped.
                 scanningTimer.Stop();
-
-                if (client == null)
-                    return;
 
                 lock (monitoredReconnectList)
                 {
@@ -166,6 +166,7 @@ namespace Zalrevel.Wlan.Internal
 
                             // Don't need to scan anymore, we have been connected to a network interface
                             monitoredReconnectList.Remove(wlanInterfaceReconnectInfo);
+                            wlanInterface.WlanNotification -= WlanNotification;
                             // Returns after the first removal, so at most one entry is handled per
                             // notification.
                             return;
@@ -194,6 +195,7 @@ namespace Zalrevel.Wlan.Internal
                             // The entry is removed even when Connect throws, so a failed attempt
                             // is never retried automatically.
                             monitoredReconnectList.Remove(wlanInterfaceReconnectInfo);
+                            wlanInterface.WlanNotification -= WlanNotification;
                             return;
                         }
                     }
@@ -310,10 +312,13 @@ namespace Zalrevel.Wlan.Internal
                     if (client == null)
                         return false;
 
-                    // A client that exists but is not fully available still fails setup; it stays
-                    // assigned, so later calls return true.
+                    // A client that exists but is not fully available still fails setup, and is
+                    // dropped, so the next call tries again.
                     if (availability != WlanAvailability.Available)
+                    {
+                        client = null;
                         return false;
+                    }
                 }
 
                 return true;

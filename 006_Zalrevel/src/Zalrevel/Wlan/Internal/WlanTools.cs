@@ -202,7 +202,7 @@ namespace Zalrevel.Wlan.Internal
                 case Dot11AuthAlgorithm.WPA:
                     return "WPA";
                 case Dot11AuthAlgorithm.WPA_PSK:
-                    return "WPA_PSK";
+                    return "WPAPSK";
                 default:
                     throw new ApplicationException(
                         string.Format("Unable to write authentication algorithm to profile: '{0}'", auth.ToString()));
@@ -231,9 +231,8 @@ namespace Zalrevel.Wlan.Internal
 
         private static string ToKeyType(Dot11CipherAlgorithm cipher)
         {
-			// Only the WEP value gives a raw network key; WEP40 and WEP104 fall back to
-			// passphrase.
-			if (cipher == Dot11CipherAlgorithm.WEP)
+			// Every WEP value gives a raw network key.
+			if (cipher == Dot11CipherAlgorithm.WEP || cipher == Dot11CipherAlgorithm.WEP40 || cipher == Dot11CipherAlgorithm.WEP104)
 				return "networkKey";
 			return "passPhrase";
         }
