@@ -79,10 +79,12 @@ namespace Tests
         }
 
         [Fact]
-        public void CustomPropertyNamedAppNameMakesInitializeThrow()
+        public void CustomPropertyNamedAppNameReplacesTheName()
         {
             SetVerbosity("Verbose");
-            Assert.Throws<ArgumentException>(() => Initialize(new Dictionary<string, string> { { "App Name", "x" } }));
+            Initialize(new Dictionary<string, string> { { "App Name", "x" } });
+            client.Flush();
+            Assert.Equal("x", ((Dictionary<string, object>)BaseData(Sent("Application Start"))["properties"])["App Name"]);
         }
 
         [Theory]

@@ -51,14 +51,14 @@ namespace ApplicationInsight
 		public void Initialize(string instrumentationKey, string name, string version, string language,
 			string screenResolution = null, Dictionary<string, string> customProperties = null)
 		{
-			// The name is stored before the duplicate check and the debugger exit.
-			_appName = name;
-
 			if (_client != null)
 			{
 				// Calling Initialize again after Close is allowed, because Close clears _client.
 				throw new Exception("You can only call ApplicationInsight.Initialize once");
 			}
+
+			// The name is stored after the duplicate check and before the debugger exit.
+			_appName = name;
 
 			// If running under a debugger - no telemetry
 			if (System.Diagnostics.Debugger.IsAttached)
@@ -98,6 +98,8 @@ namespace ApplicationInsight
 				result = mgtObj["UUID"].ToString();
 				break;
 			}
+			managementObjCollection.Dispose();
+			managementObjSearcher.Dispose();
 
 			_client.Context.User.Id = result;
 
@@ -138,17 +140,16 @@ namespace ApplicationInsight
 			{
 			    foreach (var property in customProperties)
 			    {
-			        // A key that repeats a built-in one, such as "App Name", makes Add throw out
-			        // of Initialize before the start event is sent.
-			        eventData.Add(property.Key, property.Value);
+			        // A key that repeats a built-in one, such as "App Name", replaces its value.
+			        eventData[property.Key] = property.Value;
 			    }
 			}
 
 			// Track start event
 			TrackEvent("Application Start", SeverityLevel.Critical, eventData, null);
 
-			// Init stop watch
-			_watch.Start();
+			// Init stop watch; a session after Close starts from zero.
+			_watch.Restart();
 		}
 		public void TrackTrace(string message, SeverityLevel lvl = SeverityLevel.Information, Dictionary<string,string> props = null)
 		{
@@ -232,9 +233,8 @@ namespace ApplicationInsight
 				{
 					values = new Dictionary<string, double>();
 				}
-				// This adds to the caller's dictionary. If the key is already there, Add throws,
-				// the catch swallows it, and the event is lost.
-				values.Add("Elapsed Time (ms)", time);
+				// This sets the time in the caller's dictionary, replacing one from an earlier event.
+				values["Elapsed Time (ms)"] = time;
 				_client.TrackEvent(name, props, values);
 			}
 			catch

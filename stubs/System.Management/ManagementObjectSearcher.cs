@@ -9,7 +9,7 @@ using System.IO;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string mQuery;
 
@@ -36,10 +36,17 @@ namespace System.Management
             try { return File.ReadAllText(path).Trim(); }
             catch (Exception) { return null; }
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : List<ManagementObject>
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
     {
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementObject : Dictionary<string, object>
