@@ -23,7 +23,7 @@ namespace ApplicationInsight
 		}
 
 		// Telemetry client
-		private Microsoft.ApplicationInsights.TelemetryClient _client;
+		private TelemetryClient _client;
 		Stopwatch _watch = new Stopwatch();
 		string _appName = "";
 		VerbosityEnum _verbosity = VerbosityEnum.None;
@@ -61,7 +61,7 @@ namespace ApplicationInsight
 			_appName = name;
 
 			// If running under a debugger - no telemetry
-			if (System.Diagnostics.Debugger.IsAttached)
+			if (Debugger.IsAttached)
 			{
 				// _client stays null, so every Track method and Close do nothing, and a later
 				// Initialize will not throw.
@@ -69,8 +69,8 @@ namespace ApplicationInsight
 			}
 
 			// Get the verbosity
-			string verbosity = UnifiedTools.InstallationManager.Instance.GetInstallation(
-				UnifiedTools.InstallationManager.InstallationEnum.OperatingSystem).GetProductRegistryEntry("ApplicationInsight");
+			string verbosity = InstallationManager.Instance.GetInstallation(
+				InstallationManager.InstallationEnum.OperatingSystem).GetProductRegistryEntry("ApplicationInsight");
 
 			VerbosityEnum verbosityEnum;
 			// A missing or unparsable registry value falls back to None, which silences everything
