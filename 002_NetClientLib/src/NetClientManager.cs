@@ -75,12 +75,12 @@ namespace NetClientLib
             {
                 return 1;
             }
-            NetClientManager  tmp = aNetClient as NetClientManager ;
-            if (null == tmp)
+            NetClientManager netClientManager = aNetClient as NetClientManager;
+            if (null == netClientManager)
             {
                 return -1;
             }
-            sThis = tmp;
+            sThis = netClientManager;
             return 0;
         }
 
@@ -125,14 +125,8 @@ namespace NetClientLib
 
                 mServerRpcUri = new Uri(aServerTargetIP);
 
-                SapsManikinProxy sapsManikinProxy = new SapsManikinProxy();
-                mSapsManikinProxy = sapsManikinProxy;
-                if (null == sapsManikinProxy)
-                {
-                    return false;
-                }
-
-                sapsManikinProxy.usePolling = aUsePolling;
+                mSapsManikinProxy = new SapsManikinProxy();
+                mSapsManikinProxy.usePolling = aUsePolling;
                 mSapsManikinProxy.nrConnectionAttempts = nrConnectionAttempts;
 
                 // is the server running?
@@ -141,10 +135,9 @@ namespace NetClientLib
                     return false;
                 }
 
-                AliveData aliveData = mSapsManikinProxy.GetServerAliveData();
                 // Stays null on failure; getServerHostName fetches it later when it is null.
-                mServerAliveData = aliveData;
-                if (null == aliveData)
+                mServerAliveData = mSapsManikinProxy.GetServerAliveData();
+                if (null == mServerAliveData)
                 {
                     return false;
                 }
@@ -262,10 +255,10 @@ namespace NetClientLib
                 if (!mJobNameList.Contains(pair.Key))
                 {
                     Console.WriteLine("Adding old job: " + pair.Key);
-                    string parameterListName = pair.Key;
-                    int index = parameterListName.IndexOf("|");
-                    string hostname = parameterListName.Substring(0, index);
-                    addSubscription("server", hostname, pair.Value);
+                    string jobName = pair.Key;
+                    int index = jobName.IndexOf("|");
+                    string parameterListName = jobName.Substring(0, index);
+                    addSubscription("server", parameterListName, pair.Value);
                 }
             }
         }
@@ -433,7 +426,6 @@ namespace NetClientLib
                     return mParameterManager.AddComponentParameterList(aParameterListName);
                 }
 
-                genericUserControl = null;
                 if (!mComponentsList.TryGetValue(aHostName, out genericUserControl))
                 {
                     mJobNameList.Remove(jobName);
@@ -485,13 +477,8 @@ namespace NetClientLib
             {
                 if (0 < aHostName.Length && aHostName.ToLower().Equals("client"))
                 {
-                    VariantData[] result = mParameterManager.AddParameterListParameter(aParameterListName, aParameterName,
+                    return mParameterManager.AddParameterListParameter(aParameterListName, aParameterName,
                         (ParameterType)aParameterType, aByteArrayIndexDelegate);
-                    if (null == result)
-                    {
-                        return null;
-                    }
-                    return result;
                 }
                 IGenericUserControl genericUserControl = null;
                 if (!mComponentsList.TryGetValue(aHostName, out genericUserControl))
@@ -759,8 +746,7 @@ namespace NetClientLib
         {
             try
             {
-                var result = mSapsManikinProxy.DownloadFileAndWait(remoteFileName, localFileName);
-                return result;
+                return mSapsManikinProxy.DownloadFileAndWait(remoteFileName, localFileName);
             }
             catch (Exception ex)
             {
@@ -1877,9 +1863,9 @@ namespace NetClientLib
                     CompressedDataPacket[] compressedDataPackets = mSapsManikinProxy.GetCompressedParameterListUpdates();
                     if (null != compressedDataPackets)
                     {
-                        foreach (CompressedDataPacket cmpdp in compressedDataPackets)
+                        foreach (CompressedDataPacket compressedDataPacket in compressedDataPackets)
                         {
-                            DataPacket dataPacket = cmpdp.GetDataPacket(true);
+                            DataPacket dataPacket = compressedDataPacket.GetDataPacket(true);
 
                             string jobName = dataPacket.mJobData.mName;
                             try
@@ -2247,7 +2233,7 @@ namespace NetClientLib
         /// <summary>
         /// Inverse of makeJobName: returns the text before the first '|'.
         /// </summary>
-        private string removeJobName(string jobName)
+        private string getParameterListName(string jobName)
         {
             int index = jobName.IndexOf("|");
             return jobName.Substring(0, index);

@@ -70,7 +70,7 @@ namespace NetParamLibCS
                 List<KeyValuePair<string, ByteArrayIndexDelegate>> list;
                 if (!mLists.TryGetValue(aParameterListName, out list))
                     return null;
-                Get(aParameterName, aParameterType);
+                GetOrAdd(aParameterName, aParameterType);
                 list.Add(new KeyValuePair<string, ByteArrayIndexDelegate>(aParameterName, aByteArrayIndexDelegate));
                 return list.Select(entry => mValues[entry.Key]).ToArray();
             }
@@ -88,7 +88,7 @@ namespace NetParamLibCS
         public int SetParameterValue(string aParameterName, ParameterType aParameterType, string aParameterValue)
         {
             lock (this)
-                Get(aParameterName, aParameterType).mValue = aParameterValue;
+                GetOrAdd(aParameterName, aParameterType).mValue = aParameterValue;
             ResendParameterValue(aParameterName, aParameterType);
             return 0;
         }
@@ -112,7 +112,7 @@ namespace NetParamLibCS
                 delivery.Value(value, delivery.Key);
         }
 
-        private VariantData Get(string aParameterName, ParameterType aParameterType)
+        private VariantData GetOrAdd(string aParameterName, ParameterType aParameterType)
         {
             VariantData data;
             if (!mValues.TryGetValue(aParameterName, out data))
