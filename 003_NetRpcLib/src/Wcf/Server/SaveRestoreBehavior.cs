@@ -201,7 +201,7 @@ namespace NetRpcLib.Wcf.Server
             pmRef.doLock();
             try
             {
-                pmRef.storeEvent(NetRpcLib.Wcf.Server.SaveRestore.PlaybackManagerRef.PlaybackSource.CONTROLSERVER, aOperationName, output);
+                pmRef.storeEvent(SaveRestore.PlaybackManagerRef.PlaybackSource.CONTROLSERVER, aOperationName, output);
             }
             finally
             {
