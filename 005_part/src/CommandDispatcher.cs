@@ -15,36 +15,36 @@ sealed class CommandDispatcher
         {
             HardwareHelperLib.HH_Lib HHLib = new HardwareHelperLib.HH_Lib();
 
-            foreach (var HHlibListedDevices in HHLib.GetDevices())
+            foreach (var HHlibListedDevice in HHLib.GetDevices())
             {
                 // Any name containing this text is listed.
-                if (HHlibListedDevices.HardwareName.Contains("Microsoft Hosted Network Virtual Adapter"))
+                if (HHlibListedDevice.HardwareName.Contains("Microsoft Hosted Network Virtual Adapter"))
                 {
-                    Console.WriteLine(HHlibListedDevices.HardwareName);
-                    Console.WriteLine("  DescriptionText: " + HHlibListedDevices.Description);
-                    Console.WriteLine("  DescriptionText: " + HHlibListedDevices.DeviceInfoData.devInst);
+                    Console.WriteLine(HHlibListedDevice.HardwareName);
+                    Console.WriteLine("  DescriptionText: " + HHlibListedDevice.Description);
+                    Console.WriteLine("  DescriptionText: " + HHlibListedDevice.DeviceInfoData.devInst);
                 }
             }
         }
         else if (args.Length >= 2 && (args[0].Equals("/WiFiDeviceOn") || args[0].Equals("/WiFiDeviceOff") || args[0].Equals("/WifiDeviceToggle")))
         {
             bool blDisable = false;
-            bool blToggle = false;
+            bool blEnable = false;
             string szDeviceNameInstance = string.Empty;
 
             switch (args[0])
             {
                 case "/WiFiDeviceOff":
                     blDisable = true;
-                    blToggle = false;
+                    blEnable = false;
                     break;
                 case "/WiFiDeviceOn":
                     blDisable = false;
-                    blToggle = true;
+                    blEnable = true;
                     break;
                 case "/WifiDeviceToggle":
                     blDisable = true;
-                    blToggle = true;
+                    blEnable = true;
                     break;
             }
 
@@ -57,7 +57,7 @@ sealed class CommandDispatcher
             // Disable runs before enable, so the toggle command restarts the adapter, while On
             // only enables and Off only disables.
             if (blDisable) HHLib.SetDeviceState(new string[] { szDeviceNameInstance }, false); // Disable
-            if (blToggle)  HHLib.SetDeviceState(new string[] { szDeviceNameInstance }, true);  // Enable
+            if (blEnable)  HHLib.SetDeviceState(new string[] { szDeviceNameInstance }, true);  // Enable
         }
         else
         {
