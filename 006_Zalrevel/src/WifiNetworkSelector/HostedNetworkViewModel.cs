@@ -522,7 +522,7 @@ namespace WifiNetworkSelector
             }
 
             // Check WLAN support using netsh
-            bool SupportsAdHoc = false;
+            bool netshSupportsHostedNetwork = false;
             try
             {
                 Process process = new Process();
@@ -556,11 +556,11 @@ namespace WifiNetworkSelector
                 process.Close();
                 if (!result.Equals("Yes", StringComparison.OrdinalIgnoreCase))
                 {
-                    SupportsAdHoc = false;
+                    netshSupportsHostedNetwork = false;
                 }
                 else
                 {
-                    SupportsAdHoc = true;
+                    netshSupportsHostedNetwork = true;
                     Log.Info("Found ad hoc (netsh)");
                 }
             }catch(Exception e) {
@@ -568,7 +568,7 @@ namespace WifiNetworkSelector
             }
             // Check if support using Windows API
 
-            bool SupportsAdHoc2 = false;
+            bool apiSupportsHostedNetwork = false;
             try
             {
                 if (_winAPI == null)
@@ -578,8 +578,8 @@ namespace WifiNetworkSelector
 
                 // A second check through the WLAN API; the driver counts as supported if either
                 // check passes.
-                SupportsAdHoc2 = _winAPI.QueryStatus().HostedNetworkState != VirtualRouter.Wlan.WlanHostedNetworkState.wlan_hosted_network_unavailable;
-                if (SupportsAdHoc2)
+                apiSupportsHostedNetwork = _winAPI.QueryStatus().HostedNetworkState != VirtualRouter.Wlan.WlanHostedNetworkState.wlan_hosted_network_unavailable;
+                if (apiSupportsHostedNetwork)
                     Log.Info("Found ad hoc (query)");
             }
             catch (Exception ex)
@@ -589,7 +589,7 @@ namespace WifiNetworkSelector
 
 
             // Compute wifi driver assessment
-            if (hasWifi && !SupportsAdHoc2 && !SupportsAdHoc)
+            if (hasWifi && !apiSupportsHostedNetwork && !netshSupportsHostedNetwork)
             {
                 _patchedChecked = true;
                 Application.Current.Dispatcher.Invoke(() =>
@@ -616,7 +616,7 @@ namespace WifiNetworkSelector
                                 // same.
                                 try
                                 {
-                                    Process x = Process.Start(new ProcessStartInfo
+                                    Process patch = Process.Start(new ProcessStartInfo
                                     {
                                         CreateNoWindow = true,
                                         FileName = "PowerShell",
@@ -625,8 +625,8 @@ namespace WifiNetworkSelector
                                     });
                                     // Waits at most 45 seconds; the code continues even if the
                                     // script is still running.
-                                    x.WaitForExit(45000);
-                                    x.Close();
+                                    patch.WaitForExit(45000);
+                                    patch.Close();
                                 }
                                 catch (System.ComponentModel.Win32Exception wex)
                                 {

@@ -25,18 +25,18 @@ namespace WifiNetworkSelector
 
         public static void DisableSharing()
         {
-            Process Processes = new Process();
-            ProcessStartInfo ProcessesStartInformation = new ProcessStartInfo();
-            ProcessesStartInformation.FileName = "IcsManager.exe";
-            ProcessesStartInformation.Arguments = "disable";
-            ProcessesStartInformation.CreateNoWindow = true;
-            ProcessesStartInformation.UseShellExecute = false;
-            ProcessesStartInformation.ErrorDialog = false;
+            Process process = new Process();
+            ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.FileName = "IcsManager.exe";
+            startInfo.Arguments = "disable";
+            startInfo.CreateNoWindow = true;
+            startInfo.UseShellExecute = false;
+            startInfo.ErrorDialog = false;
 
-            Processes.StartInfo = ProcessesStartInformation;
-            Processes.Start();
-            Processes.WaitForExit();
-            Processes.Close();
+            process.StartInfo = startInfo;
+            process.Start();
+            process.WaitForExit();
+            process.Close();
         }
 
         /// <summary>
@@ -54,20 +54,19 @@ namespace WifiNetworkSelector
 
             if (internetInterfaceName != null)
             {
-                Process Processes = new Process();
-                ProcessStartInfo ProcessesStartInformation = new ProcessStartInfo();
-                ProcessesStartInformation.FileName = "IcsManager.exe";
+                Process process = new Process();
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.FileName = "IcsManager.exe";
                 // Both IDs are quoted so names with spaces reach the tool as single arguments.
-                string Arguments = string.Format("enable \"{0}\" \"{1}\" force", internetInterfaceName, hostedInterfaceName);
-                ProcessesStartInformation.Arguments = Arguments;
-                ProcessesStartInformation.CreateNoWindow = true;
-                ProcessesStartInformation.UseShellExecute = false;
-                ProcessesStartInformation.ErrorDialog = false;
+                startInfo.Arguments = string.Format("enable \"{0}\" \"{1}\" force", internetInterfaceName, hostedInterfaceName);
+                startInfo.CreateNoWindow = true;
+                startInfo.UseShellExecute = false;
+                startInfo.ErrorDialog = false;
 
-                Processes.StartInfo = ProcessesStartInformation;
-                Processes.Start();
-                Processes.WaitForExit();
-                Processes.Close();
+                process.StartInfo = startInfo;
+                process.Start();
+                process.WaitForExit();
+                process.Close();
             }
         }
 

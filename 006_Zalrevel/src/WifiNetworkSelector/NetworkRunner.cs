@@ -704,21 +704,21 @@ namespace WifiNetworkSelector
 				baloon.ContextMenu = new ContextMenu();
 				baloon.ContextMenu.MenuItems.Add("Network Runner");
 				baloon.ContextMenu.MenuItems.Add("-");
-				MenuItem m0 = new MenuItem("Open Network Selector");
-				m0.Click += new EventHandler(baloon_Click);
+				MenuItem openItem = new MenuItem("Open Network Selector");
+				openItem.Click += new EventHandler(baloon_Click);
 
-				MenuItem m1 = new MenuItem("Exit");
+				MenuItem exitItem = new MenuItem("Exit");
 				// Exit disposes the icon first, then kills the other copies, then ends the
 				// process.
-				m1.Click += new EventHandler((o, e) =>
+				exitItem.Click += new EventHandler((o, e) =>
 				{
 					baloon.Dispose();
 					KillOthers();
 					Environment.Exit(0);
 				});
 
-				baloon.ContextMenu.MenuItems.Add(m0);
-				baloon.ContextMenu.MenuItems.Add(m1);
+				baloon.ContextMenu.MenuItems.Add(openItem);
+				baloon.ContextMenu.MenuItems.Add(exitItem);
 				baloon.ContextMenu.MenuItems.Add("-");
 
 
@@ -869,16 +869,16 @@ namespace WifiNetworkSelector
 		public static void StartHost(string name, string pass)
 		{
 			var location = Assembly.GetExecutingAssembly().Location;
-			var netsel = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
-			if (File.Exists(netsel) == false)
+			var runner = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
+			if (File.Exists(runner) == false)
 			{
-				MessageBox.Show("Couldn't find " + netsel);
+				MessageBox.Show("Couldn't find " + runner);
 				return;
 			}
 
 			ProcessStartInfo inf = new ProcessStartInfo();
 			inf.CreateNoWindow = true;
-			inf.FileName = netsel;
+			inf.FileName = runner;
 			// Both values are escaped and fully quoted. The key is set before the SSID, and
 			// /starthost comes last, so both are applied before the host starts.
 			inf.Arguments = "";
@@ -909,14 +909,14 @@ namespace WifiNetworkSelector
 		public static void StopHost()
 		{
 			var location = Assembly.GetExecutingAssembly().Location;
-			var netsel = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
-			if (File.Exists(netsel) == false)
+			var runner = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
+			if (File.Exists(runner) == false)
 			{
-				MessageBox.Show("Couldn't find " + netsel);
+				MessageBox.Show("Couldn't find " + runner);
 			}
 			else
 			{
-				ProcessStartInfo inf = new ProcessStartInfo(netsel);
+				ProcessStartInfo inf = new ProcessStartInfo(runner);
 				inf.Arguments = "/stophost";
 				if (Settings.Load().Force2GHzChecked)
 				{
@@ -952,16 +952,16 @@ namespace WifiNetworkSelector
 			}
 
 			var location = Assembly.GetExecutingAssembly().Location;
-			var netsel = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
-			if (File.Exists(netsel) == false)
+			var runner = Path.Combine(Path.GetDirectoryName(location), "ZalrevelNetworkRunner.exe");
+			if (File.Exists(runner) == false)
 			{
-				MessageBox.Show("Couldn't find " + netsel);
+				MessageBox.Show("Couldn't find " + runner);
 				return;
 			}
 
 			ProcessStartInfo inf = new ProcessStartInfo();
 			inf.CreateNoWindow = true;
-			inf.FileName = netsel;
+			inf.FileName = runner;
 			inf.Arguments = "";
 			try
 			{

@@ -309,8 +309,8 @@ namespace Zalrevel.Startup
         {
             object o = null;
             XmlSerializer serializer = new XmlSerializer(typeof(T));
-            using (StringReader sw = new StringReader(xml))
-            using (XmlReader xmlReader = XmlReader.Create(sw))
+            using (StringReader sr = new StringReader(xml))
+            using (XmlReader xmlReader = XmlReader.Create(sr))
             {
                 o = serializer.Deserialize(xmlReader);
             }
@@ -513,11 +513,11 @@ namespace Zalrevel.Startup
             newWidth += 20;
 
             // Workaround for bug in .net 4.0 and win8: http://social.msdn.microsoft.com/Forums/en/csharpgeneral/thread/df493dbf-be0d-4691-9e42-175e3d7d0df9
-            int newWidth2 = (int)decimal.Round((decimal)(newWidth), 0);
+            int dropDownWidth = (int)decimal.Round((decimal)(newWidth), 0);
             // Validate against screen width
-            if (newWidth2 > Screen.GetWorkingArea(combo).Width)
-                newWidth2 = Screen.GetWorkingArea(combo).Width;
-            combo.DropDownWidth = newWidth2;
+            if (dropDownWidth > Screen.GetWorkingArea(combo).Width)
+                dropDownWidth = Screen.GetWorkingArea(combo).Width;
+            combo.DropDownWidth = dropDownWidth;
             g.Dispose();
         }
     }

@@ -241,9 +241,9 @@ namespace Zalrevel.Wlan.Internal
 			// to LinkBox below.
 			if (!adhoc)
 			{
-				foreach (string n2 in WRN500NetworkNames)
+				foreach (string n in WRN500NetworkNames)
 				{
-					if (network.Contains(n2))
+					if (network.Contains(n))
 						return WlanNetworkType.WRN500;
 				}
 			}

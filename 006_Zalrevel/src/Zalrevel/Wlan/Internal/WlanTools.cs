@@ -321,8 +321,7 @@ namespace Zalrevel.Wlan.Internal
 
                 // Decoded with UTF-8 to match the writer's encoding, which was set without a
                 // byte-order mark, so the string starts straight at the XML declaration.
-                string profileXml2 = Encoding.UTF8.GetString(ms.ToArray());
-                profileXml = profileXml2;
+                profileXml = Encoding.UTF8.GetString(ms.ToArray());
                 
                 return true;
             }
